@@ -50,9 +50,9 @@ namespace DialogueDiffCreator.Tests
             }
         }
 
-        private String[][] Rows(String htmlFile)
+        private String[][] Rows(String html)
         {
-            return Regex.Matches(File.ReadAllText(htmlFile), "<tr[^>]*>\\s*(<td[^>]*>[^<]*</td>)+")
+            return Regex.Matches(html, "<tr[^>]*>\\s*(<td[^>]*>[^<]*</td>)+")
                 .Select(row => row.Groups[1].Captures.Select(cell => Regex.Replace(cell.Value, "<[^>]*>", "")).ToArray())
                 .ToArray();
         }
@@ -75,9 +75,10 @@ namespace DialogueDiffCreator.Tests
                 new[] { "[A_1] old", "[A_1] new", "[A_1] new" },
                 new[] { "[B_1] same", "[B_1] same", "-" },
                 new[] { "[DUMMY_1] placeholder", "-", "[DUMMY_1] placeholder" },
-            }, Rows(Path.Combine(output, "m_table.html")));
-            Assert.Contains("Desired Data", File.ReadAllText(Path.Combine(output, "n_table.html")));
-            Assert.Empty(Rows(Path.Combine(output, "n_table.html")));
+            }, Rows(table));
+            String emptyTable = File.ReadAllText(Path.Combine(output, "n_table.html"));
+            Assert.Contains("Desired Data", emptyTable);
+            Assert.Empty(Rows(emptyTable));
 
             Assert.Equal("[A_1]\nnew\n\n[DUMMY_1]\nplaceholder\n", File.ReadAllText(Path.Combine(output, "m.txt")));
             Assert.Equal("[X_1]\nx\n\n", File.ReadAllText(Path.Combine(output, "n.txt")));
