@@ -182,7 +182,7 @@ namespace DialogueDiffCreator
 
                             tableWriter.AddAttribute(HtmlTextWriterAttribute.Style, "font-size: 13;font-family: Segoe UI;padding-left: 8px;padding-top: 10px;padding-bottom: 10px;padding-right: 8px;");
                             tableWriter.RenderBeginTag(HtmlTextWriterTag.Td);
-                            tableWriter.Write(String.Format("[{0}] {1}", updatedPair.Key, updatedPair.Value));
+                            tableWriter.WriteEncodedText(String.Format("[{0}] {1}", updatedPair.Key, updatedPair.Value));
                             tableWriter.RenderEndTag();
 
                             KeyValuePair<String, String> originalPair;
@@ -190,7 +190,7 @@ namespace DialogueDiffCreator
                             {
                                 tableWriter.AddAttribute(HtmlTextWriterAttribute.Style, "font-size: 13;font-family: Segoe UI;padding-left: 8px;padding-top: 10px;padding-bottom: 10px;padding-right: 8px;");
                                 tableWriter.RenderBeginTag(HtmlTextWriterTag.Td);
-                                tableWriter.Write(String.Format("[{0}] {1}", originalPair.Key, originalPair.Value));
+                                tableWriter.WriteEncodedText(String.Format("[{0}] {1}", originalPair.Key, originalPair.Value));
                                 tableWriter.RenderEndTag();
 
                                 // DUMMY keys always show a value in the desired column, even when
@@ -207,7 +207,7 @@ namespace DialogueDiffCreator
                                 {
                                     tableWriter.AddAttribute(HtmlTextWriterAttribute.Style, "font-size: 13;font-family: Segoe UI;padding-left: 8px;padding-top: 10px;padding-bottom: 10px;padding-right: 8px;");
                                     tableWriter.RenderBeginTag(HtmlTextWriterTag.Td);
-                                    tableWriter.Write(String.Format("[{0}] {1}", originalPair.Key, originalPair.Value));
+                                    tableWriter.WriteEncodedText(String.Format("[{0}] {1}", originalPair.Key, originalPair.Value));
                                     tableWriter.RenderEndTag();
                                 }
                             }
@@ -225,7 +225,7 @@ namespace DialogueDiffCreator
                                 {
                                     tableWriter.AddAttribute(HtmlTextWriterAttribute.Style, "font-size: 13;font-family: Segoe UI;padding-left: 8px;padding-top: 10px;padding-bottom: 10px;padding-right: 8px;");
                                     tableWriter.RenderBeginTag(HtmlTextWriterTag.Td);
-                                    tableWriter.Write(String.Format("[{0}] {1}", updatedPair.Key, updatedPair.Value));
+                                    tableWriter.WriteEncodedText(String.Format("[{0}] {1}", updatedPair.Key, updatedPair.Value));
                                     tableWriter.RenderEndTag();
                                 }
                                 else
