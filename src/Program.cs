@@ -155,48 +155,48 @@ namespace DialogueDiffCreator
                     tableWriter.RenderEndTag();
                     tableWriter.RenderEndTag();
 
-                    DialogueFile updatedFile = null;
                     DialogueFile originalFile = null;
+                    DialogueFile updatedFile = null;
 
                     String baseFilename = Path.GetFileNameWithoutExtension(updatedFilename);
-                    if (!originalFiles.TryGetValue(baseFilename, out updatedFile))
+                    if (!originalFiles.TryGetValue(baseFilename, out originalFile))
                     {
                         tableWriter.RenderEndTag();
                         tableWriter.RenderEndTag();
                         continue;
                     }
 
-                    if (!updatedFiles.TryGetValue(baseFilename, out originalFile))
+                    if (!updatedFiles.TryGetValue(baseFilename, out updatedFile))
                     {
                         tableWriter.RenderEndTag();
                         tableWriter.RenderEndTag();
                         continue;
                     }
 
-                    foreach (KeyValuePair<String, DialogueSection> updatedSection in updatedFile.Sections)
+                    foreach (KeyValuePair<String, DialogueSection> originalSection in originalFile.Sections)
                     {
-                        foreach (KeyValuePair<String, String> updatedPair in updatedSection.Value.Pairs)
+                        foreach (KeyValuePair<String, String> originalPair in originalSection.Value.Pairs)
                         {
                             tableWriter.AddAttribute(HtmlTextWriterAttribute.Style, "font-size: 13;font-family: Segoe UI;");
                             tableWriter.RenderBeginTag(HtmlTextWriterTag.Tr);
 
                             tableWriter.AddAttribute(HtmlTextWriterAttribute.Style, "font-size: 13;font-family: Segoe UI;padding-left: 8px;padding-top: 10px;padding-bottom: 10px;padding-right: 8px;");
                             tableWriter.RenderBeginTag(HtmlTextWriterTag.Td);
-                            tableWriter.WriteEncodedText(String.Format("[{0}] {1}", updatedPair.Key, updatedPair.Value));
+                            tableWriter.WriteEncodedText(String.Format("[{0}] {1}", originalPair.Key, originalPair.Value));
                             tableWriter.RenderEndTag();
 
-                            KeyValuePair<String, String> originalPair;
-                            if (originalFile.FindPair(updatedSection.Key, updatedPair.Key, out originalPair))
+                            KeyValuePair<String, String> updatedPair;
+                            if (updatedFile.FindPair(originalSection.Key, originalPair.Key, out updatedPair))
                             {
                                 tableWriter.AddAttribute(HtmlTextWriterAttribute.Style, "font-size: 13;font-family: Segoe UI;padding-left: 8px;padding-top: 10px;padding-bottom: 10px;padding-right: 8px;");
                                 tableWriter.RenderBeginTag(HtmlTextWriterTag.Td);
-                                tableWriter.WriteEncodedText(String.Format("[{0}] {1}", originalPair.Key, originalPair.Value));
+                                tableWriter.WriteEncodedText(String.Format("[{0}] {1}", updatedPair.Key, updatedPair.Value));
                                 tableWriter.RenderEndTag();
 
                                 // DUMMY keys always show a value in the desired column, even when
                                 // the text is unchanged, so placeholder lines are never marked
                                 // with "-".
-                                if (String.Equals(updatedPair.Value, originalPair.Value) && !updatedPair.Key.StartsWith("DUMMY"))
+                                if (String.Equals(originalPair.Value, updatedPair.Value) && !originalPair.Key.StartsWith("DUMMY"))
                                 {
                                     tableWriter.AddAttribute(HtmlTextWriterAttribute.Style, "font-size: 13;font-family: Segoe UI;padding-left: 8px;padding-top: 10px;padding-bottom: 10px;padding-right: 8px;");
                                     tableWriter.RenderBeginTag(HtmlTextWriterTag.Td);
@@ -207,7 +207,7 @@ namespace DialogueDiffCreator
                                 {
                                     tableWriter.AddAttribute(HtmlTextWriterAttribute.Style, "font-size: 13;font-family: Segoe UI;padding-left: 8px;padding-top: 10px;padding-bottom: 10px;padding-right: 8px;");
                                     tableWriter.RenderBeginTag(HtmlTextWriterTag.Td);
-                                    tableWriter.WriteEncodedText(String.Format("[{0}] {1}", originalPair.Key, originalPair.Value));
+                                    tableWriter.WriteEncodedText(String.Format("[{0}] {1}", updatedPair.Key, updatedPair.Value));
                                     tableWriter.RenderEndTag();
                                 }
                             }
@@ -218,14 +218,14 @@ namespace DialogueDiffCreator
                                 tableWriter.Write(String.Format("{0}", "-"));
                                 tableWriter.RenderEndTag();
 
-                                // A line with no original counterpart shows as desired only if it
-                                // is a DUMMY line. Any other new line gets "-" in both the current
-                                // and desired columns.
-                                if (updatedPair.Key.StartsWith("DUMMY"))
+                                // A line with no updated counterpart shows as desired only if it
+                                // is a DUMMY line. Any other dropped line gets "-" in both the
+                                // current and desired columns.
+                                if (originalPair.Key.StartsWith("DUMMY"))
                                 {
                                     tableWriter.AddAttribute(HtmlTextWriterAttribute.Style, "font-size: 13;font-family: Segoe UI;padding-left: 8px;padding-top: 10px;padding-bottom: 10px;padding-right: 8px;");
                                     tableWriter.RenderBeginTag(HtmlTextWriterTag.Td);
-                                    tableWriter.WriteEncodedText(String.Format("[{0}] {1}", updatedPair.Key, updatedPair.Value));
+                                    tableWriter.WriteEncodedText(String.Format("[{0}] {1}", originalPair.Key, originalPair.Value));
                                     tableWriter.RenderEndTag();
                                 }
                                 else
