@@ -340,14 +340,14 @@ namespace DialogueDiffCreator
                     // Write out the original dummy text if nothing was put in a dummy block
                     if (!putInDummy)
                     {
-                        foreach (KeyValuePair<String, DialogueSection> updatedSection in originalFile.Sections)
+                        foreach (KeyValuePair<String, DialogueSection> originalSection in originalFile.Sections)
                         {
-                            foreach (KeyValuePair<String, String> updatedPair in updatedSection.Value.Pairs)
+                            foreach (KeyValuePair<String, String> originalPair in originalSection.Value.Pairs)
                             {
-                                if (updatedPair.Key.StartsWith("DUMMY"))
+                                if (originalPair.Key.StartsWith("DUMMY"))
                                 {
-                                    writer.WriteLine("[{0}]", updatedPair.Key);
-                                    writer.WriteLine(updatedPair.Value);
+                                    writer.WriteLine("[{0}]", originalPair.Key);
+                                    writer.WriteLine(originalPair.Value);
                                 }
                             }
                         }
