@@ -392,20 +392,20 @@ namespace DialogueDiffCreator
                 String sectionKey = pair.Key;
 
                 // Skip off local numbering if it's there
-                String numlessPair = pair.Key;
+                String numlessKey = pair.Key;
                 // Only the text before the first colon counts toward the section key. The pair
                 // itself keeps its full key, so FindPair still needs an exact match.
                 if (pair.Key.Contains(':'))
                 {
-                    numlessPair = pair.Key.Substring(0, pair.Key.IndexOf(':'));
+                    numlessKey = pair.Key.Substring(0, pair.Key.IndexOf(':'));
                 }
-                sectionKey = numlessPair;
+                sectionKey = numlessKey;
 
                 // Variant suffixes IF, SL and LF fold into the section of their stem only if that
                 // section already exists, so they must come after the stem line in the file. For
                 // example, "ABC_DEFIF" joins "ABC_DEF" only when a pair was added under "ABC_DEF"
                 // earlier. Otherwise the key falls through to the underscore rule below, starting
-                // again from numlessPair.
+                // again from numlessKey.
                 if (sectionKey.EndsWith("IF") || sectionKey.EndsWith("SL") || sectionKey.EndsWith("LF"))
                 {
                     sectionKey = sectionKey.Substring(0, sectionKey.Length - 2);
@@ -418,7 +418,7 @@ namespace DialogueDiffCreator
                 }
 
                 // Trim the last <num> variant
-                sectionKey = numlessPair;
+                sectionKey = numlessKey;
                 // A key with two or more underscores loses everything from the last underscore on.
                 // For example, "ABC_DEF_3:2" becomes "ABC_DEF_3" after the colon cut, then
                 // "ABC_DEF". "ABC_3" keeps its single underscore and forms its own section.
