@@ -200,7 +200,7 @@ namespace DialogueDiffCreator
                                 {
                                     tableWriter.AddAttribute(HtmlTextWriterAttribute.Style, "font-size: 13;font-family: Segoe UI;padding-left: 8px;padding-top: 10px;padding-bottom: 10px;padding-right: 8px;");
                                     tableWriter.RenderBeginTag(HtmlTextWriterTag.Td);
-                                    tableWriter.Write(String.Format("{0}", "-"));
+                                    tableWriter.Write("-");
                                     tableWriter.RenderEndTag();
                                 }
                                 else
@@ -215,7 +215,7 @@ namespace DialogueDiffCreator
                             {
                                 tableWriter.AddAttribute(HtmlTextWriterAttribute.Style, "font-size: 13;font-family: Segoe UI;padding-left: 8px;padding-top: 10px;padding-bottom: 10px;padding-right: 8px;");
                                 tableWriter.RenderBeginTag(HtmlTextWriterTag.Td);
-                                tableWriter.Write(String.Format("{0}", "-"));
+                                tableWriter.Write("-");
                                 tableWriter.RenderEndTag();
 
                                 // A line with no updated counterpart shows as desired only if it
@@ -232,7 +232,7 @@ namespace DialogueDiffCreator
                                 {
                                     tableWriter.AddAttribute(HtmlTextWriterAttribute.Style, "font-size: 13;font-family: Segoe UI;padding-left: 8px;padding-top: 10px;padding-bottom: 10px;padding-right: 8px;");
                                     tableWriter.RenderBeginTag(HtmlTextWriterTag.Td);
-                                    tableWriter.Write(String.Format("{0}", "-"));
+                                    tableWriter.Write("-");
                                     tableWriter.RenderEndTag();
                                 }
                             }
@@ -259,7 +259,7 @@ namespace DialogueDiffCreator
 
                     String outputFile = Path.Combine(outputDir, Path.GetFileNameWithoutExtension(updatedFilename) + "_table.html");
 
-                    using (FileStream file = new FileStream(outputFile, System.IO.FileMode.Create, System.IO.FileAccess.Write))
+                    using (FileStream file = new FileStream(outputFile, FileMode.Create, FileAccess.Write))
                     {
                         byte[] bytes = new byte[ms.Length];
                         // The cast limits a report to int.MaxValue bytes, the most a single Read
